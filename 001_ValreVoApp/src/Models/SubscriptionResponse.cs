@@ -1,0 +1,10 @@
+namespace ValreVo.App.Models
+{
+    /// <summary>
+    /// Push subscription result; only success is read.
+    /// </summary>
+    public class SubscriptionResponse
+    {
+        public bool success { get; set; }
+    }
+}
