@@ -281,7 +281,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return;
             }
-            typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, true);
+            page.IsPlatformEnabled = true;
             var taps = new List<Action>();
             var views = new List<string>();
             foreach (var element in Descendants(page))

@@ -156,7 +156,7 @@ namespace Android.OS
                 }
                 catch (Exception e)
                 {
-                    Write("crash", $"unhandled {e.GetType().Name}: {e.Message}");
+                    Write("crash", $"unhandled {e}");
                 }
                 finally
                 {

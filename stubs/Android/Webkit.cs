@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
-using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 using Android.Views;
@@ -129,7 +128,7 @@ namespace Android.Webkit
                 {
                     var count = method.GetParameters().Length;
                     var args = count == 0 ? new object[0] : (arguments ?? "").Split(new[] { ' ' }, count).Cast<object>().ToArray();
-                    return Task.Run(() => method.Invoke(obj, args.Concat(Enumerable.Repeat((object)"", count - args.Length)).ToArray())).Result?.ToString();
+                    return method.Invoke(obj, args.Concat(Enumerable.Repeat((object)"", count - args.Length)).ToArray())?.ToString();
                 }
             }
             throw new MissingMethodException($"no export {name}");
