@@ -9,6 +9,7 @@ using Plugin.FacebookClient;
 using Plugin.FirebasePushNotification;
 using ValreVo.App.Droid;
 using ValreVo.App.Helpers;
+using ValreVo.Portal;
 
 namespace ValreVo.App.Example
 {
@@ -50,14 +51,18 @@ namespace ValreVo.App.Example
                 }
             }
 
-            Launch(launchIntent);
-            string line;
-            while ((line = input.ReadLine()?.Trim()) != null && line != "quit")
+            using (var portal = new PortalServer())
             {
-                Handle(line);
-                Phone.WaitIdle();
+                MyPreferences.ApplicationBaseUrl = portal.BaseUrl;
+                Launch(launchIntent);
+                string line;
+                while ((line = input.ReadLine()?.Trim()) != null && line != "quit")
+                {
+                    Handle(line);
+                    Phone.WaitIdle();
+                }
+                Phone.Run(() => activity.PerformDestroy());
             }
-            Phone.Run(() => activity.PerformDestroy());
         }
 
         static void Launch(Intent intent)

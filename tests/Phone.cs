@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using ValreVo.App.Example;
 using Xamarin.Essentials;
@@ -10,7 +11,9 @@ namespace ValreVo.Tests
     /// </summary>
     static class Phone
     {
-        public static string Run(string lines, params string[] options)
+        public static string Run(string lines, params string[] options) => Run(new StringReader(lines), options);
+
+        public static string Run(TextReader input, params string[] options)
         {
             Preferences.Clear();
             SecureStorage.RemoveAll();
@@ -19,13 +22,37 @@ namespace ValreVo.Tests
             Console.SetOut(TextWriter.Synchronized(output));
             try
             {
-                DeviceConsole.Run(options, new StringReader(lines));
+                DeviceConsole.Run(options, input);
             }
             finally
             {
                 Console.SetOut(console);
             }
             return output.ToString();
+        }
+    }
+
+    /// <summary>
+    /// Console lines, with steps of the test's own between them: each runs when the console reaches it.
+    /// </summary>
+    class Script : TextReader
+    {
+        readonly Queue<object> steps;
+
+        public Script(params object[] steps)
+        {
+            this.steps = new Queue<object>(steps);
+        }
+
+        public override string ReadLine()
+        {
+            while (steps.Count > 0 && steps.Peek() is Action step)
+            {
+                steps.Dequeue();
+                step();
+                Android.OS.Phone.WaitIdle();
+            }
+            return steps.Count > 0 ? (string)steps.Dequeue() : null;
         }
     }
 }

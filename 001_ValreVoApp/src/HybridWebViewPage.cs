@@ -195,11 +195,11 @@ namespace ValreVo.App
             }
             else if (response.registrationGuid.HasValue)
             {
-                uri = $"{"https://app.webportal.example"}/Account/AppleAppRegister?language={MyPreferences.Language}&userId={response.registrationGuid}&returnurl={returnUrl}";
+                uri = $"{MyPreferences.ApplicationBaseUrl}/Account/AppleAppRegister?language={MyPreferences.Language}&userId={response.registrationGuid}&returnurl={returnUrl}";
             }
             else
             {
-                uri = $"https://app.webportal.example/Account/Login?returnUrl={returnUrl}";
+                uri = $"{MyPreferences.ApplicationBaseUrl}/Account/Login?returnUrl={returnUrl}";
             }
             hybridWebView.Source = new UrlWebViewSource { Url = uri };
             hybridWebView.Uri = uri;
@@ -220,11 +220,11 @@ namespace ValreVo.App
                 }
                 else if (response.registrationGuid.HasValue)
                 {
-                    uri = $"{"https://app.webportal.example"}/Account/FbAppRegister?language={MyPreferences.Language}&userId={response.registrationGuid}&returnurl={returnUrl}";
+                    uri = $"{MyPreferences.ApplicationBaseUrl}/Account/FbAppRegister?language={MyPreferences.Language}&userId={response.registrationGuid}&returnurl={returnUrl}";
                 }
                 else
                 {
-                    uri = $"{"https://app.webportal.example"}/Account/Login?language={MyPreferences.Language}&returnUrl={returnUrl}";
+                    uri = $"{MyPreferences.ApplicationBaseUrl}/Account/Login?language={MyPreferences.Language}&returnUrl={returnUrl}";
                 }
                 hybridWebView.Source = new UrlWebViewSource { Url = uri };
                 hybridWebView.Uri = uri;
@@ -243,7 +243,7 @@ namespace ValreVo.App
                 // none the device and push fields are left out.
                 token = this.AppService.TryGetToken();
             }
-            string encodedUrl = "https://app.webportal.example";
+            string encodedUrl = MyPreferences.ApplicationBaseUrl;
 
             encodedUrl += $"/App/Index?lang={MyPreferences.Language}";
             if (Device.RuntimePlatform == Device.iOS)

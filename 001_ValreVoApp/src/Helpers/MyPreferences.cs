@@ -14,7 +14,7 @@ namespace ValreVo.App.Helpers
         /// Key for the secure storage token; the preferences fallback uses MyTokenKey instead.
         /// </summary>
         public const string TokenKey = "app_token";
-        public const string ApplicationBaseUrl = "https://app.portal.example";
+        public static string ApplicationBaseUrl { get; set; } = "https://app.portal.example";
         public const string AppDomain = "app.portal.example";
         public const string AppDomain2 = "portal.example";
 

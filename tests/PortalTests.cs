@@ -1,0 +1,78 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using ValreVo.App;
+using ValreVo.App.Helpers;
+using ValreVo.App.Models;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ValreVo.Tests
+{
+    public class PortalTests
+    {
+        const string Anna = "5b1f2c1e-0a51-4c2e-9d0b-1f6b2a7e3c01";
+
+        static string[] EntryUrls(string output) => output.Split('\n').Where(l => l.StartsWith("[webview] load") && l.Contains("/App/Index")).ToArray();
+
+        [Fact]
+        public void ANewPushTokenIsSentWithTheSignedInUser()
+        {
+            var known = Phone.Run($"tap 1\njs setRegistrationData {{\"userIntID\":1,\"userGuid\":\"{Anna}\",\"token\":\"t1\"}}\npush-token T2");
+            var knownSaved = MyPreferences.SubscriptionSaved;
+            var refused = Phone.Run("tap 1\njs setRegistrationData {\"userIntID\":9,\"userGuid\":\"0f0f\",\"token\":\"t9\",\"pushsubscribed\":true}\npush-token T3");
+
+            Assert.Contains($"[portal] POST /App/NewAndroidMobileSubscription userID={Anna}&pushSubscription=T2 -> {{\"success\":true}}", known);
+            Assert.True(knownSaved);
+            Assert.Contains("userID=0f0f&pushSubscription=T3 -> {\"success\":false}", refused);
+            Assert.False(MyPreferences.SubscriptionSaved);
+        }
+
+        [Fact]
+        public void AppleSignInOpensTheSiteSignedInRegisteringOrAtLogin()
+        {
+            void SignIn(string appleUserId) => Android.OS.Phone.Post(() => ((HybridWebView)((ContentPage)Application.Current.MainPage).Content).InvokeAppleLoginAction(new AppleLoginModel { apple_user_id = appleUserId }, "/r"));
+
+            var output = Phone.Run(new Script("tap 1", (Action)(() => SignIn("apple-anna"))));
+            var userId = MyPreferences.UserID;
+            var unknown = Phone.Run(new Script("tap 1", (Action)(() => SignIn("apple-nobody"))));
+            var refused = Phone.Run(new Script("tap 1", (Action)(() => SignIn(null))));
+
+            Assert.Equal(Anna, userId);
+            Assert.Contains("[analytics] user_logged_in user_int_id=1 method=apple", output);
+            Assert.Matches("thetoken=[0-9a-f]{32}&.*&startUrl=%2Fr$", EntryUrls(output).Last().Trim());
+            Assert.Matches("/Account/AppleAppRegister\\?language=English&userId=[-0-9a-f]{36}&returnurl=/r", unknown);
+            Assert.Contains("/Account/Login?returnUrl=/r", refused);
+        }
+
+        [Fact]
+        public void TheEntryUrlCarriesTokenDeviceAndPushDataWhenDue()
+        {
+            var output = Phone.Run(new Script(
+                "tap 1",
+                (Action)(() =>
+                {
+                    Methods.SetNewToken("tok").Wait();
+                    MyPreferences.UserID = Anna;
+                    MyPreferences.LastDateSendPushSubscription = DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+                }),
+                "link https://app.portal.example/first",
+                "restart",
+                (Action)(() => MyPreferences.LastDateSendPushSubscription = DateTime.Now.AddDays(-10).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)),
+                "link https://app.portal.example/old"));
+            var urls = EntryUrls(output);
+
+            Assert.Equal(4, urls.Length);
+            Assert.DoesNotContain("thetoken", urls[0]);
+            Assert.DoesNotContain("device_name", urls[0]);
+            Assert.Contains("thetoken=tok&device_name=", urls[1]);
+            Assert.Contains("&device_model=", urls[1]);
+            Assert.Contains("&needSaveSub=true&sub_token=", urls[1]);
+            Assert.Contains("&platform=Android&startUrl=%2Ffirst", urls[1]);
+            Assert.Contains("thetoken=tok", urls[2]);
+            Assert.DoesNotContain("needSaveSub", urls[2]);
+            Assert.DoesNotContain("sub_token", urls[2]);
+            Assert.Contains("&sub_token=", urls[3]);
+        }
+    }
+}
