@@ -122,9 +122,9 @@ namespace ValreVo.App
         /// </summary>
         public bool GoBackFromView()
         {
-            fromGoBackWebButton = true;
             if (history.Count > 1)
             {
+                fromGoBackWebButton = true;
                 var newUrl = history[history.Count - 2];
                 hybridWebView.Source = new UrlWebViewSource { Url = newUrl };
                 hybridWebView.Uri = newUrl;

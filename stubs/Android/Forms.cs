@@ -211,13 +211,13 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (e.PropertyName == nameof(Application.MainPage))
                 {
-                    Show(application.MainPage);
+                    Show(application.MainPage, true);
                 }
             };
-            application.ModalPushed += (s, e) => Show(e.Modal);
-            application.ModalPopped += (s, e) => Show(application.MainPage);
+            application.ModalPushed += (s, e) => Show(e.Modal, false);
+            application.ModalPopped += (s, e) => Show(application.MainPage, false);
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => ShowAlert(alert));
-            Show(application.MainPage);
+            Show(application.MainPage, true);
             CheckForAppLink(Intent);
         }
 
@@ -234,7 +234,7 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnDestroy()
         {
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-            Show(null);
+            Show(null, true);
             Phone.CloseDialog();
         }
 
@@ -265,12 +265,12 @@ namespace Xamarin.Forms.Platform.Android
         Page shown;
 
         /// <summary>
-        /// The old page disappears and its renderers are detached; the new one is platform-enabled, rendered, sent
-        /// Appearing and printed with its tappable views numbered.
+        /// The old page disappears (a replaced main page's renderers are detached); the new one is platform-enabled,
+        /// its elements get their renderers, it is sent Appearing and printed with its tappable views numbered.
         /// </summary>
-        void Show(Page page)
+        void Show(Page page, bool replace)
         {
-            if (shown != null && shown != application.MainPage || page != null && page == application.MainPage)
+            if (replace)
             {
                 renderers.ForEach(r => r.SetElement(null));
                 renderers.Clear();
@@ -286,7 +286,7 @@ namespace Xamarin.Forms.Platform.Android
             var views = new List<string>();
             foreach (var element in Descendants(page))
             {
-                if (element is WebView webView && Registrar.Registered.GetHandler<WebViewRenderer>(element.GetType(), this) is WebViewRenderer renderer)
+                if (element is WebView webView && renderers.All(r => r.Element != webView) && Registrar.Registered.GetHandler<WebViewRenderer>(element.GetType(), this) is WebViewRenderer renderer)
                 {
                     renderers.Add(renderer);
                     renderer.SetElement(webView);

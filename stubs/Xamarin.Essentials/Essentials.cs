@@ -143,7 +143,7 @@ namespace Xamarin.Essentials
             {
                 throw new ArgumentException("Both the text and uri are invalid. Make sure to include at least one of them.");
             }
-            Phone.Write("device", $"share {request.Title}: {request.Text} {request.Uri}".TrimEnd());
+            Phone.Write("device", $"share {request.Title}: {string.Join(" ", request.Text, request.Uri).Trim()}");
             return Task.CompletedTask;
         }
     }
