@@ -31,18 +31,21 @@ namespace ValreVo.Tests
         [Fact]
         public void AppleSignInOpensTheSiteSignedInRegisteringOrAtLogin()
         {
-            void SignIn(string appleUserId) => Android.OS.Phone.Post(() => ((HybridWebView)((ContentPage)Application.Current.MainPage).Content).InvokeAppleLoginAction(new AppleLoginModel { apple_user_id = appleUserId }, "/r"));
+            Action SignIn(AppleLoginModel model) => () => Android.OS.Phone.Post(() => ((HybridWebView)((ContentPage)Application.Current.MainPage).Content).InvokeAppleLoginAction(model, "/r"));
 
-            var output = Phone.Run(new Script("tap 1", (Action)(() => SignIn("apple-anna"))));
+            var output = Phone.Run(new Script("tap 1", SignIn(new AppleLoginModel { apple_user_id = "apple-anna" })));
             var userId = MyPreferences.UserID;
-            var unknown = Phone.Run(new Script("tap 1", (Action)(() => SignIn("apple-nobody"))));
-            var refused = Phone.Run(new Script("tap 1", (Action)(() => SignIn(null))));
+            var unknown = Phone.Run(new Script("tap 1", SignIn(new AppleLoginModel { apple_user_id = "apple-nobody" })));
+            var refused = Phone.Run(new Script("tap 1", SignIn(new AppleLoginModel())));
+            var noModel = Phone.Run(new Script("tap 1", SignIn(null)));
 
             Assert.Equal(Anna, userId);
             Assert.Contains("[analytics] user_logged_in user_int_id=1 method=apple", output);
             Assert.Matches("thetoken=[0-9a-f]{32}&.*&startUrl=%2Fr$", EntryUrls(output).Last().Trim());
             Assert.Matches("/Account/AppleAppRegister\\?language=English&userId=[-0-9a-f]{36}&returnurl=/r", unknown);
             Assert.Contains("/Account/Login?returnUrl=/r", refused);
+            Assert.Single(EntryUrls(noModel));
+            Assert.DoesNotContain("[crash]", noModel);
         }
 
         [Fact]

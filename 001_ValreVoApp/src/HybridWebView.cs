@@ -87,12 +87,9 @@ namespace ValreVo.App
             fbLoginAction.Invoke(data);
         }
 
-        /// <summary>
-        /// The model is not checked; a null model is passed through to the callback as is.
-        /// </summary>
         public void InvokeAppleLoginAction(AppleLoginModel model, string data)
         {
-            if (appleLoginAction == null || data == null || data == null)
+            if (appleLoginAction == null || model == null || data == null)
             {
                 return;
             }

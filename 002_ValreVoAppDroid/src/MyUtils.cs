@@ -79,7 +79,7 @@ namespace ValreVo.App.Droid
 							new Android.App.AlertDialog.Builder(context)
 									.SetIcon(Android.Resource.Drawable.IcDialogAlert)
 									.SetTitle(Localization.Translations[$"EnablePush.Title.{userLanguage}"])
-									.SetMessage(Localization.Translations[$"EnablePush.Title.{userLanguage}"])
+									.SetMessage(Localization.Translations[$"EnablePush.Message.{userLanguage}"])
 									.SetView(checkBoxDialog)
 									.SetPositiveButton(Localization.Translations[$"EnablePush.GoToSettings.{userLanguage}"], (o, d) => { ShowTheDialog(context, intent); })
 									.SetNegativeButton(Localization.Translations[$"EnablePush.NotNow.{userLanguage}"], (o, d) => { })

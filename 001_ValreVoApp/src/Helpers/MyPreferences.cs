@@ -75,9 +75,7 @@ namespace ValreVo.App.Helpers
             get => Preferences.Get(UserIDKey, null);
             set
             {
-                // This compares the key constant, not the stored value, so in practice the write
-                // always happens.
-                if (UserIDKey == value)
+                if (UserID == value)
                     return;
 
                 Preferences.Set(UserIDKey, value);
