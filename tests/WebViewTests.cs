@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using ValreVo.App.Helpers;
 using ValreVo.App.Models;
 using Xunit;
@@ -117,12 +118,12 @@ namespace ValreVo.Tests
         }
 
         [Fact]
-        public void LogoutClearsTheUserAndDetachesThePushToken()
+        public async Task LogoutClearsTheUserAndDetachesThePushToken()
         {
             var output = Phone.Run($"tap 1\n{SignIn}\npush-token T4\njs logout");
 
             Assert.Null(MyPreferences.UserID);
-            Assert.Null(Methods.GetToken().Result);
+            Assert.Null(await Methods.GetToken());
             Assert.False(MyPreferences.SubscriptionSaved);
             Assert.Contains("[portal] POST /App/NewAndroidMobileSubscription userID=&pushSubscription=T4 -> {\"success\":true}", output);
         }
