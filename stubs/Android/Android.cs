@@ -32,8 +32,7 @@ namespace Android.Runtime
 {
     public enum JniHandleOwnership
     {
-        DoNotTransfer,
-        TransferLocalRef
+        DoNotTransfer
     }
 
     public static class ResourceIdManager

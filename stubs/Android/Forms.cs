@@ -203,6 +203,7 @@ namespace Xamarin.Forms.Platform.Android
     {
         readonly List<WebViewRenderer> renderers = new List<WebViewRenderer>();
         Application application;
+        Page shown;
 
         public void LoadApplication(Application application)
         {
@@ -261,8 +262,6 @@ namespace Xamarin.Forms.Platform.Android
             }
             Phone.Prompt(buttons, null, true);
         }
-
-        Page shown;
 
         /// <summary>
         /// The old page disappears (a replaced main page's renderers are detached); the new one is platform-enabled,
