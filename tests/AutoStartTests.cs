@@ -12,7 +12,7 @@ namespace ValreVo.Tests
 
         static Action ShownDaysAgo(int days) => () => MyPreferences.LastDateShownAutoStartMessage = DateTime.Now.AddDays(-days).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
 
-        static int Dialogs(string output) => output.Split('\n').Count(l => l.StartsWith("[dialog]"));
+        static int Dialogs(string output) => Phone.Lines(output, "[dialog]").Length;
 
         [Fact]
         public void LaunchAsksInTheChosenLanguageToAllowAutoStart()

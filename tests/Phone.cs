@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ValreVo.App.Example;
 using Xamarin.Essentials;
 
@@ -30,6 +31,11 @@ namespace ValreVo.Tests
             }
             return output.ToString();
         }
+
+        /// <summary>
+        /// The lines the device printed that start with prefix, such as a tag.
+        /// </summary>
+        public static string[] Lines(string output, string prefix) => output.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith(prefix)).ToArray();
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ namespace ValreVo.Tests
     {
         const string Anna = "5b1f2c1e-0a51-4c2e-9d0b-1f6b2a7e3c01";
 
-        static string[] EntryUrls(string output) => output.Split('\n').Where(l => l.StartsWith("[webview] load") && l.Contains("/App/Index")).ToArray();
+        static string[] EntryUrls(string output) => Phone.Lines(output, "[webview] load").Where(l => l.Contains("/App/Index")).ToArray();
 
         [Fact]
         public void ANewPushTokenIsSentWithTheSignedInUser()
@@ -41,7 +41,7 @@ namespace ValreVo.Tests
 
             Assert.Equal(Anna, userId);
             Assert.Contains("[analytics] user_logged_in user_int_id=1 method=apple", output);
-            Assert.Matches("thetoken=[0-9a-f]{32}&.*&startUrl=%2Fr$", EntryUrls(output).Last().Trim());
+            Assert.Matches("thetoken=[0-9a-f]{32}&.*&startUrl=%2Fr$", EntryUrls(output).Last());
             Assert.Matches("/Account/AppleAppRegister\\?language=English&userId=[-0-9a-f]{36}&returnurl=/r", unknown);
             Assert.Contains("/Account/Login?returnUrl=/r", refused);
             Assert.Single(EntryUrls(noModel));

@@ -70,7 +70,7 @@ namespace ValreVo.Tests
             var output = Phone.Run("tap 1\nnotification url=/x\nnotification kind=news");
 
             Assert.Contains("[push] subscribed general", output);
-            Assert.EndsWith("startUrl=%2Fx", output.Split('\n').Last(l => l.StartsWith("[webview] load")).Trim());
+            Assert.EndsWith("startUrl=%2Fx", Phone.Lines(output, "[webview] load").Last());
             Assert.Equal(2, output.Split("[webview] load").Length - 1);
         }
     }

@@ -14,7 +14,7 @@ namespace ValreVo.Tests
         /// <summary>
         /// The paths and queries the web view loaded, in order.
         /// </summary>
-        static string[] Loads(string output) => output.Split('\n').Where(l => l.StartsWith("[webview] load")).Select(l => new Uri(l.Substring(15).Trim()).PathAndQuery).ToArray();
+        static string[] Loads(string output) => Phone.Lines(output, "[webview] load").Select(l => new Uri(l.Substring(15)).PathAndQuery).ToArray();
 
         [Fact]
         public void AndroidBackStepsBackThroughTheSitesPages()
@@ -31,7 +31,7 @@ namespace ValreVo.Tests
             var output = Phone.Run("tap 1\nopen /c\nopen /d\njs goBackFromWebview\njs goBackFromWebview\njs goBackFromWebview\nanswer No\nopen /e\nopen /f\njs goBackFromWebview");
 
             Assert.Equal(new[] { "/c", "/d", "/c", "/", "/e", "/f", "/e" }, Loads(output).Skip(1));
-            Assert.Single(output.Split('\n'), l => l.StartsWith("[alert] ValreVo | Do you want to close the application?"));
+            Assert.Single(Phone.Lines(output, "[alert] ValreVo | Do you want to close the application?"));
         }
 
         [Fact]
@@ -133,7 +133,7 @@ namespace ValreVo.Tests
         {
             var output = Phone.Run("tap 1\nfullscreen\nexit-fullscreen");
 
-            var screens = output.Split('\n').Where(l => l.StartsWith("[screen]")).Select(l => l.Trim()).ToArray();
+            var screens = Phone.Lines(output, "[screen]");
             Assert.Equal(new[] { "[screen] ContentPage: NativeViewWrapper", "[screen] HybridWebViewPage: HybridWebView" }, screens.Skip(2));
             Assert.Single(Loads(output));
         }
