@@ -1,3 +1,4 @@
+using Plugin.FirebasePushNotification;
 using System;
 using System.Globalization;
 using System.Linq;
@@ -31,7 +32,7 @@ namespace ValreVo.Tests
         [Fact]
         public void AppleSignInOpensTheSiteSignedInRegisteringOrAtLogin()
         {
-            Action SignIn(AppleLoginModel model) => () => Android.OS.Phone.Post(() => ((HybridWebView)((ContentPage)Application.Current.MainPage).Content).InvokeAppleLoginAction(model, "/r"));
+            Action SignIn(AppleLoginModel model) => () => Android.OS.Phone.Post(() => ((HybridWebView)((ContentPage)Application.Current.MainPage).Content).InvokeAppleLoginAction(model, "/r?a=1&b=2"));
 
             var output = Phone.Run(new Script("tap 1", SignIn(new AppleLoginModel { apple_user_id = "apple-anna" })));
             var userId = MyPreferences.UserID;
@@ -41,9 +42,9 @@ namespace ValreVo.Tests
 
             Assert.Equal(Anna, userId);
             Assert.Contains("[analytics] user_logged_in user_int_id=1 method=apple", output);
-            Assert.Matches("thetoken=[0-9a-f]{32}&.*&startUrl=%2Fr$", EntryUrls(output).Last());
-            Assert.Matches("/Account/AppleAppRegister\\?language=English&userId=[-0-9a-f]{36}&returnurl=/r", unknown);
-            Assert.Contains("/Account/Login?returnUrl=/r", refused);
+            Assert.Matches("thetoken=[0-9a-f]{32}&.*&startUrl=%2Fr%3Fa%3D1%26b%3D2$", EntryUrls(output).Last());
+            Assert.Matches("/Account/AppleAppRegister\\?language=English&userId=[-0-9a-f]{36}&returnurl=%2Fr%3Fa%3D1%26b%3D2", unknown);
+            Assert.Contains("/Account/Login?returnUrl=%2Fr%3Fa%3D1%26b%3D2", refused);
             Assert.Single(EntryUrls(noModel));
             Assert.DoesNotContain("[crash]", noModel);
         }
@@ -63,6 +64,16 @@ namespace ValreVo.Tests
                 "restart",
                 (Action)(() => MyPreferences.LastDateSendPushSubscription = DateTime.Now.AddDays(-10).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)),
                 "link https://app.portal.example/old"));
+            var late = Phone.Run(new Script(
+                "tap 1",
+                (Action)(() =>
+                {
+                    Methods.SetNewToken("tok").Wait();
+                    MyPreferences.UserID = Anna;
+                    CrossFirebasePushNotification.Current.Token = null;
+                }),
+                "link https://app.portal.example/first",
+                "restart"));
             var urls = EntryUrls(output);
 
             Assert.Equal(4, urls.Length);
@@ -76,6 +87,8 @@ namespace ValreVo.Tests
             Assert.DoesNotContain("needSaveSub", urls[2]);
             Assert.DoesNotContain("sub_token", urls[2]);
             Assert.Contains("&sub_token=", urls[3]);
+            Assert.DoesNotContain("sub_token", EntryUrls(late)[1]);
+            Assert.Contains("&sub_token=", EntryUrls(late)[2]);
         }
     }
 }

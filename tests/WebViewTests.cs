@@ -68,7 +68,7 @@ namespace ValreVo.Tests
         [Fact]
         public void TheSiteReachesTheDevicesShareDialerMapsAndBrowser()
         {
-            var output = Phone.Run("tap 1\njs shareUrl https://app.portal.example/p\njs openDialer 2101234567\njs navigate 37.9715 23.7257 Acropolis Museum\njs openExternalApp https://maps.example/x\njs openDialer\njs openExternalApp not a url\njs shareUrl https://app.portal.example/q");
+            var output = Phone.Run("tap 1\njs shareUrl https://app.portal.example/p\njs openDialer 2101234567\njs navigate 37.9715 23.7257 Acropolis Museum\njs openExternalApp https://maps.example/x\njs openDialer\njs openExternalApp not a url\njs navigate x 23.7257 Museum\njs shareUrl https://app.portal.example/q");
 
             Assert.Contains("[device] share ValreVo: https://app.portal.example/p", output);
             Assert.Contains("[device] dial 2101234567", output);
@@ -76,6 +76,8 @@ namespace ValreVo.Tests
             Assert.Contains("[device] open https://maps.example/x", output);
             Assert.Contains("[crash] ArgumentNullException", output);
             Assert.Contains("[crash] UriFormatException", output);
+            Assert.Contains("[crash] FormatException", output);
+            Assert.DoesNotContain("[crash] unhandled", output);
             Assert.Contains("[device] share ValreVo: https://app.portal.example/q", output);
         }
 
@@ -106,13 +108,13 @@ namespace ValreVo.Tests
         [Fact]
         public void FacebookSignInFromThePage()
         {
-            var output = Phone.Run("tap 1\nfacebook fb-anna\njs initFBLogin /return\nfacebook fb-nobody\njs initFBLogin /return\njs initFBLogin /return");
+            var output = Phone.Run("tap 1\nfacebook fb-anna\njs initFBLogin /return\nfacebook fb-nobody\njs initFBLogin /return?a=1&b=2\njs initFBLogin /return");
             var loads = Loads(output);
 
             Assert.Matches("^/App/Index\\?lang=English&thetoken=[0-9a-f]{32}&.*&startUrl=%2Freturn$", loads[1]);
             Assert.Equal("5b1f2c1e-0a51-4c2e-9d0b-1f6b2a7e3c01", MyPreferences.UserID);
             Assert.Contains("[analytics] user_logged_in user_int_id=1 method=facebook", output);
-            Assert.Matches("^/Account/FbAppRegister\\?language=English&userId=[-0-9a-f]{36}&returnurl=/return$", loads[2]);
+            Assert.Matches("^/Account/FbAppRegister\\?language=English&userId=[-0-9a-f]{36}&returnurl=%2Freturn%3Fa%3D1%26b%3D2$", loads[2]);
             Assert.Equal(3, loads.Length);
             Assert.DoesNotContain("[webview] load", output.Substring(output.IndexOf("Facebook sign-in cancelled")));
         }

@@ -195,11 +195,11 @@ namespace ValreVo.App
             }
             else if (response.registrationGuid.HasValue)
             {
-                uri = $"{MyPreferences.ApplicationBaseUrl}/Account/AppleAppRegister?language={MyPreferences.Language}&userId={response.registrationGuid}&returnurl={returnUrl}";
+                uri = $"{MyPreferences.ApplicationBaseUrl}/Account/AppleAppRegister?language={MyPreferences.Language}&userId={response.registrationGuid}&returnurl={WebUtility.UrlEncode(returnUrl)}";
             }
             else
             {
-                uri = $"{MyPreferences.ApplicationBaseUrl}/Account/Login?returnUrl={returnUrl}";
+                uri = $"{MyPreferences.ApplicationBaseUrl}/Account/Login?returnUrl={WebUtility.UrlEncode(returnUrl)}";
             }
             hybridWebView.Source = new UrlWebViewSource { Url = uri };
             hybridWebView.Uri = uri;
@@ -220,11 +220,11 @@ namespace ValreVo.App
                 }
                 else if (response.registrationGuid.HasValue)
                 {
-                    uri = $"{MyPreferences.ApplicationBaseUrl}/Account/FbAppRegister?language={MyPreferences.Language}&userId={response.registrationGuid}&returnurl={returnUrl}";
+                    uri = $"{MyPreferences.ApplicationBaseUrl}/Account/FbAppRegister?language={MyPreferences.Language}&userId={response.registrationGuid}&returnurl={WebUtility.UrlEncode(returnUrl)}";
                 }
                 else
                 {
-                    uri = $"{MyPreferences.ApplicationBaseUrl}/Account/Login?language={MyPreferences.Language}&returnUrl={returnUrl}";
+                    uri = $"{MyPreferences.ApplicationBaseUrl}/Account/Login?language={MyPreferences.Language}&returnUrl={WebUtility.UrlEncode(returnUrl)}";
                 }
                 hybridWebView.Source = new UrlWebViewSource { Url = uri };
                 hybridWebView.Uri = uri;
@@ -310,8 +310,8 @@ namespace ValreVo.App
         }
 
         /// <summary>
-        /// Returns true at most once per 10 days for a signed-in user, and on the first launch of
-        /// each build; a true result records today's date.
+        /// Returns true at most once per 10 days for a signed-in user with a push token, and on the
+        /// first launch of each build; a true result records today's date.
         /// </summary>
         bool ShoulSendPushSubscription()
         {
@@ -343,7 +343,12 @@ namespace ValreVo.App
                     }
                 }
             }
-            // Saving here assumes the push data is sent with the URL being built now.
+            // Saving here assumes the push data is sent with the URL being built now, so with no
+            // push token yet nothing is recorded.
+            if (string.IsNullOrEmpty(Methods.GetSubscriptionToken()))
+            {
+                return false;
+            }
             MyPreferences.SubscriptionSaved = true;
             MyPreferences.LastDateSendPushSubscription = DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             return true;

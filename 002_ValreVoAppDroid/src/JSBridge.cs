@@ -161,9 +161,11 @@ namespace ValreVo.App.Droid
         {
             try
             {
+                var latitude = double.Parse(lat, CultureInfo.InvariantCulture);
+                var longitude = double.Parse(lon, CultureInfo.InvariantCulture);
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ValreVo.App.Helpers.Methods.NavigateToPlace(double.Parse(lat, CultureInfo.InvariantCulture), double.Parse(lon, CultureInfo.InvariantCulture), name);
+                    ValreVo.App.Helpers.Methods.NavigateToPlace(latitude, longitude, name);
                 });
             }
             catch (Exception exc)
