@@ -254,8 +254,8 @@ namespace ValreVo.App
             {
                 encodedUrl += "&thetoken=" + token;
 
-                encodedUrl += "&device_name=" + DeviceInfo.Name;
-                encodedUrl += "&device_model=" + DeviceInfo.Model;
+                encodedUrl += "&device_name=" + WebUtility.UrlEncode(DeviceInfo.Name);
+                encodedUrl += "&device_model=" + WebUtility.UrlEncode(DeviceInfo.Model);
 
                 if (!MyPreferences.SubscriptionSaved)
                 {

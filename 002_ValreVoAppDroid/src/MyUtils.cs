@@ -73,7 +73,7 @@ namespace ValreVo.App.Droid
 							checkBoxDialog.Text = "Να μην εμφανιστεί ξανά";
 							checkBoxDialog.CheckedChange += (sender, e) =>
 							{
-								MyPreferences.SkipAutoStartMessage = true;
+								MyPreferences.SkipAutoStartMessage = checkBoxDialog.Checked || MyPreferences.AutoStartMessageCounter > 4;
 							};
 							Language userLanguage = ValreVo.App.Helpers.MyPreferences.Language;
 							new Android.App.AlertDialog.Builder(context)

@@ -369,7 +369,7 @@ namespace Android.App
             {
                 var checkBox = view as Android.Widget.CheckBox;
                 Phone.Write("dialog", $"{title} | {message?.Trim()} | {checkBox?.Text} | {string.Join(" | ", buttons.Keys)}");
-                Phone.Prompt(buttons, checkBox == null ? (Action)null : () => checkBox.Checked = true, false);
+                Phone.Prompt(buttons, checkBox == null ? (Action)null : () => checkBox.Checked = !checkBox.Checked, false);
                 return new AlertDialog();
             }
         }

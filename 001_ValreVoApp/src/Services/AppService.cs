@@ -47,7 +47,7 @@ namespace ValreVo.App.Services
                 platform = Device.RuntimePlatform,
                 push_subscription = Methods.GetSubscriptionToken()
             };
-            RestClient client = new RestClient(MyPreferences.ApplicationBaseUrl);
+            using RestClient client = new RestClient(MyPreferences.ApplicationBaseUrl);
             RestRequest request = new RestRequest("/App/FBLoginWithDetails", Method.Post);
             request.AddJsonBody(data);
             RestResponse<AuthResponse> response = await client.ExecuteAsync<AuthResponse>(request);
@@ -78,7 +78,7 @@ namespace ValreVo.App.Services
             model.platform = Device.RuntimePlatform;
             model.lang = MyPreferences.Language.ToString();
             model.push_subscription = Methods.GetSubscriptionToken();
-            RestClient client = new RestClient(MyPreferences.ApplicationBaseUrl);
+            using RestClient client = new RestClient(MyPreferences.ApplicationBaseUrl);
             RestRequest request = new RestRequest("/App/AppleLoginWithDetails", Method.Post);
             request.AddJsonBody(model);
             RestResponse<AuthResponse> response = await client.ExecuteAsync<AuthResponse>(request);
@@ -143,7 +143,7 @@ namespace ValreVo.App.Services
                     _ => "/App/NewAndroidMobileSubscription",
                 };
 
-                RestClient client = new RestClient(MyPreferences.ApplicationBaseUrl);
+                using RestClient client = new RestClient(MyPreferences.ApplicationBaseUrl);
                 RestRequest request = new RestRequest(mobileSubscriptionUrl, Method.Post);
                 request.AddParameter("userID", userID);
                 request.AddParameter("pushSubscription", pushSubscription);
