@@ -261,12 +261,12 @@ namespace ValreVo.App
                 {
                     encodedUrl += "&needSaveSub=true";
                 }
-                if (ShoulSendPushSubscription())
+                if (ShouldSendPushSubscription())
                 {
-                    var token2 = Methods.GetSubscriptionToken();
-                    if (!string.IsNullOrEmpty(token2))
+                    var subscriptionToken = Methods.GetSubscriptionToken();
+                    if (!string.IsNullOrEmpty(subscriptionToken))
                     {
-                        encodedUrl += "&sub_token=" + token2;
+                        encodedUrl += "&sub_token=" + subscriptionToken;
                         encodedUrl += "&platform=" + Device.RuntimePlatform;
                     }
                 }
@@ -313,7 +313,7 @@ namespace ValreVo.App
         /// Returns true at most once per 10 days for a signed-in user with a push token, and on the
         /// first launch of each build; a true result records today's date.
         /// </summary>
-        bool ShoulSendPushSubscription()
+        bool ShouldSendPushSubscription()
         {
             if (string.IsNullOrEmpty(MyPreferences.UserID))
             {
