@@ -43,7 +43,7 @@ namespace ValreVo.App.Droid
 				if (!MyPreferences.SkipAutoStartMessage)
 				{
 					var checkedForChineseRom = MyPreferences.CheckedForChineseRom;
-					if (checkedForChineseRom == true)
+					if (checkedForChineseRom)
 					{
 						var lastDateStr = MyPreferences.LastDateShownAutoStartMessage;
 						if (!String.IsNullOrEmpty(lastDateStr))
@@ -64,7 +64,7 @@ namespace ValreVo.App.Droid
 							}
 						}
 					}
-					var isHuaweiRom = false;
+					var isChineseRom = false;
 					foreach (Intent intent in POWERMANAGER_INTENTS)
 					{
 						if (context.PackageManager.ResolveActivity(intent, PackageInfoFlags.MatchDefaultOnly) != null)
@@ -75,17 +75,17 @@ namespace ValreVo.App.Droid
 							{
 								MyPreferences.SkipAutoStartMessage = checkBoxDialog.Checked || MyPreferences.AutoStartMessageCounter > 4;
 							};
-							Language userLanguage = ValreVo.App.Helpers.MyPreferences.Language;
+							Language userLanguage = MyPreferences.Language;
 							new Android.App.AlertDialog.Builder(context)
 									.SetIcon(Android.Resource.Drawable.IcDialogAlert)
 									.SetTitle(Localization.Translations[$"EnablePush.Title.{userLanguage}"])
 									.SetMessage(Localization.Translations[$"EnablePush.Message.{userLanguage}"])
 									.SetView(checkBoxDialog)
-									.SetPositiveButton(Localization.Translations[$"EnablePush.GoToSettings.{userLanguage}"], (o, d) => { ShowTheDialog(context, intent); })
+									.SetPositiveButton(Localization.Translations[$"EnablePush.GoToSettings.{userLanguage}"], (o, d) => { OpenAutoStartSettings(context, intent); })
 									.SetNegativeButton(Localization.Translations[$"EnablePush.NotNow.{userLanguage}"], (o, d) => { })
 									.Show();
 
-							isHuaweiRom = true;
+							isChineseRom = true;
 							MyPreferences.LastDateShownAutoStartMessage = DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
 							var counter = MyPreferences.AutoStartMessageCounter + 1;
 							MyPreferences.AutoStartMessageCounter = counter;
@@ -102,7 +102,7 @@ namespace ValreVo.App.Droid
 							break;
 						}
 					}
-					if (!isHuaweiRom)
+					if (!isChineseRom)
 					{
 						MyPreferences.CheckedForChineseRom = true;
 						MyPreferences.IsChineseRom = false;
@@ -115,7 +115,7 @@ namespace ValreVo.App.Droid
                 Crashes.TrackError(exc);
             }
         }
-        public static void ShowTheDialog(Context context, Intent intent)
+        public static void OpenAutoStartSettings(Context context, Intent intent)
         {
             try
             {
