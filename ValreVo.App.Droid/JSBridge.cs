@@ -26,7 +26,7 @@ namespace ValreVo.App.Droid
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ValreVo.App.Helpers.Methods.SetUserNewLanguage(lang);
+                    Methods.SetUserNewLanguage(lang);
                 });
             }
             catch (Exception exc)
@@ -64,7 +64,7 @@ namespace ValreVo.App.Droid
             {
                 if (MainThread.IsMainThread)
                 {
-                    return ValreVo.App.Helpers.Methods.SetRegistrationData(data);
+                    return Methods.SetRegistrationData(data);
                 }
                 else
                 {
@@ -86,7 +86,7 @@ namespace ValreVo.App.Droid
             {
                 if (MainThread.IsMainThread)
                 {
-                    return ValreVo.App.Helpers.Methods.GetPushSubscriptionData();
+                    return Methods.GetPushSubscriptionData();
                 }
                 else
                 {
@@ -104,10 +104,9 @@ namespace ValreVo.App.Droid
         [Export("initFBLogin")]
         public void InitFBLogin(string returnUrl)
         {
-            HybridWebViewRenderer hybridRenderer;
             try
             {
-                if (hybridWebViewRenderer != null && hybridWebViewRenderer.TryGetTarget(out hybridRenderer))
+                if (hybridWebViewRenderer != null && hybridWebViewRenderer.TryGetTarget(out HybridWebViewRenderer hybridRenderer))
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -129,7 +128,7 @@ namespace ValreVo.App.Droid
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ValreVo.App.Helpers.Methods.ShareUri(url, "ValreVo");
+                    Methods.ShareUri(url, "ValreVo");
                 });
             }
             catch (Exception exc)
@@ -146,7 +145,7 @@ namespace ValreVo.App.Droid
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ValreVo.App.Helpers.Methods.PlacePhoneCall(number);
+                    Methods.PlacePhoneCall(number);
                 });
             }
             catch (Exception exc)
@@ -165,7 +164,7 @@ namespace ValreVo.App.Droid
                 var longitude = double.Parse(lon, CultureInfo.InvariantCulture);
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ValreVo.App.Helpers.Methods.NavigateToPlace(latitude, longitude, name);
+                    Methods.NavigateToPlace(latitude, longitude, name);
                 });
             }
             catch (Exception exc)
@@ -213,7 +212,7 @@ namespace ValreVo.App.Droid
             {
                 if (MainThread.IsMainThread)
                 {
-                    return ValreVo.App.Helpers.Methods.GetLocation().Result;
+                    return Methods.GetLocation().Result;
                 }
                 else
                 {
@@ -235,7 +234,7 @@ namespace ValreVo.App.Droid
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await ValreVo.App.Helpers.Methods.AskForReview();
+                    await Methods.AskForReview();
                 });
             }
             catch (Exception exc)
@@ -270,7 +269,7 @@ namespace ValreVo.App.Droid
 
             MainThread.BeginInvokeOnMainThread(async () =>
             {
-                tcs.TrySetResult(await ValreVo.App.Helpers.Methods.GetLocation());
+                tcs.TrySetResult(await Methods.GetLocation());
             });
 
             return tcs.Task.Result;
@@ -282,7 +281,7 @@ namespace ValreVo.App.Droid
 
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                tcs.TrySetResult(ValreVo.App.Helpers.Methods.GetPushSubscriptionData());
+                tcs.TrySetResult(Methods.GetPushSubscriptionData());
             });
 
             return tcs.Task.Result;
@@ -294,7 +293,7 @@ namespace ValreVo.App.Droid
 
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                tcs.TrySetResult(ValreVo.App.Helpers.Methods.SetRegistrationData(data));
+                tcs.TrySetResult(Methods.SetRegistrationData(data));
             });
 
             return tcs.Task.Result;
