@@ -104,7 +104,7 @@ namespace ValreVo.App
         protected override void OnResume()
         {
             // Handle when your app resumes -- iOS only
-            if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 // A custom URL or social sign-in has already set the page, so one resume is
                 // skipped to keep the reload from overwriting it.

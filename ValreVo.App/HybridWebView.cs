@@ -123,7 +123,7 @@ namespace ValreVo.App
         static async Task DefaultEnterAsync(View view)
         {
             var fullscreen = new ContentPage { Content = view };
-            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(fullscreen);
+            await Application.Current.MainPage.Navigation.PushModalAsync(fullscreen);
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace ValreVo.App
         /// </summary>
         static async Task DefaultExitAsync()
         {
-            await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync();
+            await Application.Current.MainPage.Navigation.PopModalAsync();
         }
 
         /// <summary>

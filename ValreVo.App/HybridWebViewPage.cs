@@ -107,7 +107,7 @@ namespace ValreVo.App
         protected override async void OnAppearing()
         {
             // With no internet the alert is shown and the app then closes, with no retry.
-            if (Xamarin.Essentials.Connectivity.NetworkAccess != Xamarin.Essentials.NetworkAccess.Internet)
+            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
                 var currentLanguage = MyPreferences.Language;
                 await this.DisplayAlert(Localization.Translations["NoInternet.Title." + currentLanguage], Localization.Translations["NoInternet.Message." + currentLanguage], "OK");
@@ -330,7 +330,7 @@ namespace ValreVo.App
                         // Parses with the invariant short-date pattern, which matches the
                         // MM/dd/yyyy format written below; an unparsable date is logged and the
                         // push data is sent again.
-                        var lastDateTime = DateTime.ParseExact(lastdate, "d", System.Globalization.CultureInfo.InvariantCulture);
+                        var lastDateTime = DateTime.ParseExact(lastdate, "d", CultureInfo.InvariantCulture);
                         var diff_in_days = (DateTime.Now.Date - lastDateTime).Days;
                         if (diff_in_days < 10) //send subs confirmation once every 10 days unless app version is changed
                         {
@@ -350,7 +350,7 @@ namespace ValreVo.App
                 return false;
             }
             MyPreferences.SubscriptionSaved = true;
-            MyPreferences.LastDateSendPushSubscription = DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            MyPreferences.LastDateSendPushSubscription = DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             return true;
         }
     }
